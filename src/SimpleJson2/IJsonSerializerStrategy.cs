@@ -1,0 +1,13 @@
+using System;
+using System.CodeDom.Compiler;
+
+namespace SimpleJson2
+{
+    [GeneratedCode("simple-json", "1.0.0")]
+    public interface IJsonSerializerStrategy
+    {
+        bool TrySerializeNonPrimitiveObject(object input, out object output);
+
+        object DeserializeObject(object value, Type type);
+    }
+}

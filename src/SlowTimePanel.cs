@@ -1,0 +1,31 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class SlowTimePanel : MonoBehaviour
+{
+    public Text timeLabel;
+
+    DateTime startTime;
+
+    void OnEnable()
+    {
+        startTime = DateTime.UtcNow;
+    }
+
+    void Update()
+    {
+        TimeSpan ts = DateTime.UtcNow - startTime;
+        string labelVal = string.Empty + (10 - ts.Seconds);
+
+        timeLabel.text = labelVal;
+
+        if (ts.Seconds >= 11)
+        {
+            StageManager.BULLET_SPEED_MULTIPLIER = 1;
+            StageManager.POWER_UP_ACTIVE = false;
+            TouchPowerUp.POWER_UP_ACTIVE = false;
+            gameObject.SetActive(false);
+        }
+    }
+}
