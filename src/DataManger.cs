@@ -93,12 +93,12 @@ public class DataManager : MonoBehaviour
             newPlayer.LEVEL_HIGHSCORES = new List<int>();
             newPlayer.CRYSTALS = 100;
             newPlayer.STARTER_PROMO = false;
+            newPlayer.TIME_STAMP_LIFECHANGE = System.DateTime.UtcNow;
 
             StatsManager.TOTAL_SCORE = newPlayer.TOTAL_SCORE;
             StatsManager.LEVELS_COMPLETED = newPlayer.LEVELS_COMPLETED;
             StatsManager.LIVES = newPlayer.LIVES;
             StatsManager.LEVEL_HIGHSCORES = newPlayer.LEVEL_HIGHSCORES;
-            // This timestamp is never set here, so it stays at DateTime's default value.
             StatsManager.CHANGE_LIFE_TIMESTAMP = newPlayer.TIME_STAMP_LIFECHANGE;
             StatsManager.STARTER_PROMO = newPlayer.STARTER_PROMO;
             StatsManager.CRYSTALS = newPlayer.CRYSTALS;

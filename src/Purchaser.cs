@@ -268,6 +268,7 @@ public class Purchaser : MonoBehaviour, IStoreListener
         {
             Debug.Log(string.Format("ProcessPurchase: PASS. Product: '{0}'", args.purchasedProduct.definition.id));
 
+            StatsManager.STARTER_PROMO = true;
             dataManager.Save();
 
             GameObject starterPurchasePanel = GameObject.Find("StarterPurchasePanel");
