@@ -1,0 +1,249 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using GameSparks.Core;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using TMPro;
+using Xunit;
+
+/// <summary>
+/// Level select and the home screen around it: carousel, labels, panels, store, out of lives,
+/// sound, music and the gradient background.
+/// </summary>
+public class HomeTests : GameTest
+{
+    void Completed(int levels)
+    {
+        StatsManager.LEVELS_COMPLETED = levels;
+        StatsManager.LEVEL_HIGHSCORES = Enumerable.Range(1, levels).Select(level => 100 + level).ToList();
+        StatsManager.TOTAL_SCORE = StatsManager.LEVEL_HIGHSCORES.Sum();
+    }
+
+    [Fact]
+    public void TheCarouselShowsTheUnlockedLevelsAndSelectingOneLoadsIt()
+    {
+        Completed(2);
+        Load(1);
+        Wait(1f);
+
+        Assert.Equal(3, GameObject.Find("ScrollingPanel").transform.childCount);
+        Assert.Equal("3", Find<Text>("LevelLabel").text);
+        Assert.Equal("play", Find<Text>("KarmaForLevelLabel").text);
+        Assert.Equal("prologue", Find<Text>("ChapterHeading").text);
+        Assert.Equal(Color.white, Find<Image>("Moon").color);
+
+        Click("LevelScroller OnSelectLevel");
+        Wait(0.7f);
+
+        Assert.Equal(4, Host.Scene);
+    }
+
+    [Fact]
+    public void DraggingSnapsToTheNearestLevelAndShowsItsHighscore()
+    {
+        Completed(2);
+        Load(1);
+
+        Host.Press(500, 500);
+        Host.Frame();
+        Host.Move(640, 500);
+        Wait(0.1f);
+        Host.Release();
+        Wait(1f);
+
+        Assert.Equal("2", Find<Text>("LevelLabel").text);
+        Assert.Equal("102", Find<Text>("KarmaForLevelLabel").text);
+        Assert.Equal(Find<UIManager>("UIManager").CompletedColour, Find<Image>("Moon").color);
+        Assert.InRange(GameObject.Find("ScrollingPanel").GetComponent<RectTransform>().anchoredPosition.x, -151f, -149f);
+    }
+
+    [Fact]
+    public void WithNoLivesSelectingALevelOpensTheOutOfLivesPanel()
+    {
+        StatsManager.LIVES = 0;
+        Load(1);
+
+        Click("LevelScroller OnSelectLevel");
+        Wait(0.7f);
+
+        Assert.Equal(1, Host.Scene);
+        Assert.True(Active("OutOfLives"));
+    }
+
+    [Fact]
+    public void TheHomeScreenShowsTheStatsAndItsButtonsOpenTheirPanels()
+    {
+        Completed(3);
+        Load(1);
+
+        Assert.Equal("10", Find<Text>("LivesLabel").text);
+        Assert.Equal("100", Find<Text>("CrystalLabel").text);
+        Assert.Equal("306", Find<Text>("TotalKarmaLabel").text);
+        Assert.StartsWith("9:5", Find<Text>("LivesTimeLabel").text);
+        Assert.Equal(3, GameObject.Find("Stars_Default").transform.Cast<Transform>().Count(star => star.gameObject.activeSelf));
+
+        Click("UIManager OnMenuClick");
+        Click("UIManager OnMenuClick");
+        Assert.Equal(new List<string> { "Activate", "Deactivate" }, Find<Animator>("Menu").triggers);
+
+        Click("UIManager OnMoonClick");
+        Assert.Equal("LEVEL 4", Find<Text>("LevelSelectedLabel").text);
+        Click("UIManager OnSoundClick");
+        Assert.True(Active("SoundPanel"));
+        Click("UIManager ShowCrystalStore false");
+        Assert.Equal("CRYSTALS", Find<TextMeshProUGUI>("StoreTitle").text);
+
+        Click("UIManager ReloadHomeScreen");
+        Wait(0.7f);
+        Assert.Equal(1, Host.Scene);
+        Assert.False(Active("StorePanel"));
+    }
+
+    [Fact]
+    public void LivesAreBoughtWithCrystalsAndTooFewCrystalsOpenTheStore()
+    {
+        StatsManager.CRYSTALS = 350;
+        Load(1);
+        Click("UIManager HandleNotEnoughLives");
+
+        Click("OutOfLives BuyLivesWithCrystals");
+
+        Assert.Equal(30, StatsManager.LIVES);
+        Assert.Equal(50, StatsManager.CRYSTALS);
+        Assert.True(Active("DialogueSuccess"));
+        Click("OutOfLives BuyLivesWithCrystals");
+        Assert.Equal("BUY CRYSTALS", Find<TextMeshProUGUI>("StoreTitle").text);
+        Launch();
+        Assert.Equal(30, StatsManager.LIVES);
+        Assert.Equal(50, StatsManager.CRYSTALS);
+    }
+
+    [Fact]
+    public void TheStoreShowsPricesAndAnUnpaidPurchaseChangesNothing()
+    {
+        Load(1);
+        Click("UIManager ShowCrystalStore false");
+        Wait(0.1f);
+        Assert.Equal("USD 1.99", Find<TextMeshProUGUI>("Cost500").text);
+        Assert.Equal("USD 3.99", Find<TextMeshProUGUI>("Cost5000").text);
+
+        Click("StorePanel BuyLives 1");
+        Click("UIManager HandleNotEnoughLives");
+        Click("OutOfLives BuyLives");
+        Wait(0.1f);
+
+        Assert.Equal("USD 0.99", Find<Text>("OutOfLivesCost").text);
+        Assert.Equal(100, StatsManager.CRYSTALS);
+        Assert.Equal(10, StatsManager.LIVES);
+        Assert.False(Active("DialogueSuccess"));
+    }
+
+    [Theory]
+    [InlineData(0, 20, 0)]
+    [InlineData(1, 0, 500)]
+    [InlineData(2, 0, 2000)]
+    [InlineData(3, 0, 5000)]
+    public void AnAcceptedPurchaseGrantsItsProductAndIsSaved(int index, int lives, int crystals)
+    {
+        Load(1);
+        Click("UIManager HandleNotEnoughLives");
+        Click("UIManager ShowCrystalStore false");
+        UnityPurchasing.AcceptNextPurchase();
+
+        Click("StorePanel BuyLives " + index);
+        Wait(0.1f);
+
+        Assert.Equal(10 + lives, StatsManager.LIVES);
+        Assert.Equal(100 + crystals, StatsManager.CRYSTALS);
+        Assert.True(Active("DialogueSuccess"));
+        Assert.Equal(index != 0, Active("OutOfLives"));
+        Launch();
+        Assert.Equal(100 + crystals, StatsManager.CRYSTALS);
+    }
+
+    [Fact]
+    public void ABoughtStarterPackIsNotOfferedAgain()
+    {
+        SignIn();
+        Load(1);
+        UnityPurchasing.AcceptNextPurchase();
+
+        Click("PromotionalPurchaseManager BuyStarterPromo");
+        Wait(0.1f);
+
+        Assert.True(StatsManager.STARTER_PROMO);
+        Assert.False(Active("StarterPurchasePanel"));
+        Launch();
+        Load(1);
+        Assert.False(Active("StarterPurchasePanel"));
+    }
+
+    [Fact]
+    public void RestoringPurchasesIsNotSupportedHere()
+    {
+        var console = new StringWriter();
+        Console.SetOut(console);
+
+        Click("Purchaser RestorePurchases");
+
+        Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
+        Assert.Contains("Not supported on this platform", console.ToString());
+    }
+
+    [Fact]
+    public void TheSoundSlidersChangeTheVolumesAndOkSavesThem()
+    {
+        Load(1);
+        Click("UIManager OnSoundClick");
+        Assert.Equal(1f, Find<Slider>("BGMSlider").value);
+
+        Find<Slider>("BGMSlider").value = 0.3f;
+        Find<Slider>("SFXSlider").value = 0.6f;
+        Click("SoundPanel OnSliderValueChange");
+        Wait(0.5f);
+
+        Assert.Equal(0.3f, Find<AudioSource>("AudioSource").volume);
+        Assert.Equal(0.6f, AudioScript.SFX_LEVEL);
+        Click("SoundPanel OK_Bttn");
+        Launch();
+        Assert.Equal(0.3f, AudioScript.BGM_LEVEL);
+        Assert.Equal(0.3f, Find<AudioSource>("AudioSource").volume);
+    }
+
+    [Fact]
+    public void ASceneChangeFadesThenLoadsAndTheMusicFollowsTheChapter()
+    {
+        AudioSource music = Find<AudioSource>("AudioSource");
+        AudioScript audioScript = Find<AudioScript>("AudioSource");
+        LevelManager.SCENE_INDEX_TO_CHANGE = 22;
+        Find<LevelManager>("Level Manager").SelectLevel();
+        Assert.Contains("FadeIn", Find<Animator>("FadeOutPanel").triggers);
+
+        Wait(0.4f);
+        Assert.Equal(0, Host.Scene);
+        Assert.InRange(music.volume, 0f, 0.3f);
+        Wait(0.2f);
+        Assert.Equal(22, Host.Scene);
+        Assert.Same(audioScript.clips[2], music.clip);
+        Wait(0.6f);
+        Assert.Equal(1f, music.volume);
+        Assert.True(music.isPlaying);
+    }
+
+    [Fact]
+    public void TheGradientCameraFadesToTheChaptersColour()
+    {
+        Completed(25);
+        Load(1);
+        Wait(1.5f);
+
+        Camera gradientCamera = Find<Camera>("Gradient Cam");
+        Assert.Equal(Find<Camera>("Main Camera").depth - 1, gradientCamera.depth);
+        Assert.Equal(CameraClearFlags.Depth, Find<Camera>("Main Camera").clearFlags);
+        Assert.Equal("chapter I", Find<Text>("ChapterHeading").text);
+        Assert.Equal(new Color(0.4627451f, 0.3529412f, 0.627451f), Find<MeshFilter>("Gradient Plane").mesh.colors[3]);
+    }
+}
