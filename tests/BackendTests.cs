@@ -98,14 +98,13 @@ public class BackendTests : GameTest
     [Fact]
     public void ABackendErrorIsLoggedAndChangesNothing()
     {
-        var console = new StringWriter();
-        Console.SetOut(console);
+        string log = Logged(() =>
+        {
+            Find<DatabaseManager>("DatabaseManager").LoadData();
+            Wait(0.1f);
+        });
 
-        Find<DatabaseManager>("DatabaseManager").LoadData();
-        Wait(0.1f);
-
-        Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
-        Assert.Contains("Error loading player data", console.ToString());
+        Assert.Contains("Error loading player data", log);
         Assert.Equal(100, StatsManager.CRYSTALS);
         Assert.False(GS.Authenticated);
     }
@@ -202,11 +201,11 @@ public class BackendTests : GameTest
         Assert.Equal("Ada Lovelace", row.GetChild(1).GetComponent<Text>().text);
         Assert.Equal("1.", row.GetChild(2).GetComponent<Text>().text);
 
-        var console = new StringWriter();
-        Console.SetOut(console);
-        Click("LeaderboardFriendPanel AppRequest");
-        Wait(0.1f);
-        Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
-        Assert.Contains("request", console.ToString());
+        string log = Logged(() =>
+        {
+            Click("LeaderboardFriendPanel AppRequest");
+            Wait(0.1f);
+        });
+        Assert.Contains("request", log);
     }
 }

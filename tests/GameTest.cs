@@ -92,6 +92,35 @@ public abstract class GameTest : IDisposable
         Host.Frame();
     }
 
+    protected static void DoubleTap()
+    {
+        Host.Press(100, 100);
+        Host.Frame();
+        Host.Release();
+        Host.Frame();
+        Host.Press(100, 100);
+        Host.Frame();
+    }
+
+    /// <summary>
+    /// What the game logs while the action runs.
+    /// </summary>
+    protected static string Logged(Action action)
+    {
+        TextWriter console = Console.Out;
+        var log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return log.ToString();
+    }
+
     protected static bool Active(string name)
     {
         return GameObject.Find(name) != null;

@@ -184,13 +184,9 @@ public class HomeTests : GameTest
     [Fact]
     public void RestoringPurchasesIsNotSupportedHere()
     {
-        var console = new StringWriter();
-        Console.SetOut(console);
+        string log = Logged(() => Click("Purchaser RestorePurchases"));
 
-        Click("Purchaser RestorePurchases");
-
-        Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
-        Assert.Contains("Not supported on this platform", console.ToString());
+        Assert.Contains("Not supported on this platform", log);
     }
 
     [Fact]

@@ -28,6 +28,18 @@ public class LevelTests : GameTest
         return GameObject.FindGameObjectsWithTag("Bullet").Select(b => b.transform).ToArray();
     }
 
+    // Walks up from under the enemy into its first bullet.
+    static void WalkIntoTheBullet()
+    {
+        Player.position = new Vector3(3, 0, 0);
+        Host.Press(100, 100);
+        Host.Frame();
+        Host.Move(100, 200);
+        Wait(0.5f);
+        Host.Release();
+        Wait(1.2f);
+    }
+
     [Fact]
     public void ThePlayerMovesAndSpendsEnergyOnlyWhileTheJoystickIsHeld()
     {
@@ -167,14 +179,7 @@ public class LevelTests : GameTest
     public void ABulletEndsTheGameOnceAndCostsALife()
     {
         Play(5);
-        Player.position = new Vector3(3, 0, 0);
-
-        Host.Press(100, 100);
-        Host.Frame();
-        Host.Move(100, 200);
-        Wait(0.5f);
-        Host.Release();
-        Wait(1.2f);
+        WalkIntoTheBullet();
 
         Assert.Equal(9, StatsManager.LIVES);
         Assert.True(Active("GameOverPanel"));
@@ -224,14 +229,7 @@ public class LevelTests : GameTest
     {
         Play(5);
         Click("StageManager POWERUP_Shield");
-        Player.position = new Vector3(3, 0, 0);
-
-        Host.Press(100, 100);
-        Host.Frame();
-        Host.Move(100, 200);
-        Wait(0.5f);
-        Host.Release();
-        Wait(1.2f);
+        WalkIntoTheBullet();
 
         Assert.False(StageManager.GAME_FREEZE);
         Assert.False(global::Player.HAS_SHIELD);
@@ -267,12 +265,7 @@ public class LevelTests : GameTest
         StatsManager.CRYSTALS = 40;
         Play(5);
 
-        Host.Press(100, 100);
-        Host.Frame();
-        Host.Release();
-        Host.Frame();
-        Host.Press(100, 100);
-        Host.Frame();
+        DoubleTap();
         Assert.True(Active("AbilitiesPanel"));
 
         Click("StageManager POWERUP_Shield");
@@ -288,22 +281,12 @@ public class LevelTests : GameTest
     public void TheTutorialPanelsFollowTheFirstTouchAndTheAbilities()
     {
         Load(2);
-        Host.Press(100, 100);
-        Host.Frame();
-        Host.Release();
-        Host.Frame();
-        Host.Press(100, 100);
-        Host.Frame();
+        DoubleTap();
         Assert.Equal("Enter1", Find<Animator>("TutPanel").triggers[0]);
         Assert.False(Active("AbilitiesPanel"));
 
         Load(4);
-        Host.Press(100, 100);
-        Host.Frame();
-        Host.Release();
-        Host.Frame();
-        Host.Press(100, 100);
-        Host.Frame();
+        DoubleTap();
         Assert.True(Active("AbilitiesPanel"));
         Assert.Equal("Exit", Find<Animator>("TutPanel").triggers.Single());
 

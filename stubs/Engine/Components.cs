@@ -15,8 +15,8 @@ namespace UnityEngine
     {
         internal string state;
         internal List<string> triggers = new List<string>();
-        Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        Dictionary<string, float> floats = new Dictionary<string, float>();
+        internal Dictionary<string, bool> bools = new Dictionary<string, bool>();
+        internal Dictionary<string, float> floats = new Dictionary<string, float>();
 
         public float speed = 1f;
 
@@ -28,8 +28,6 @@ namespace UnityEngine
         public void SetTrigger(string name) { triggers.Add(name); }
         public void SetBool(string name, bool value) { bools[name] = value; }
         public void SetFloat(string name, float value) { floats[name] = value; }
-        public bool GetBool(string name) { return bools.GetValueOrDefault(name); }
-        public float GetFloat(string name) { return floats.GetValueOrDefault(name); }
 
         // There are no clips here: every state lasts one second.
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -220,7 +218,6 @@ namespace UnityEngine.UI
             readonly List<Action> listeners = new List<Action>();
 
             public void AddListener(Action call) { listeners.Add(call); }
-            public void Invoke() { listeners.ForEach(call => call()); }
         }
 
         public bool interactable = true;

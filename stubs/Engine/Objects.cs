@@ -143,10 +143,6 @@ namespace UnityEngine
                 AddComponent(type);
         }
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public RectTransform transform
         {
             get { return (RectTransform)components[0]; }
@@ -358,11 +354,6 @@ namespace UnityEngine
             }
         }
 
-        public void SetParent(Transform newParent)
-        {
-            SetParent(newParent, true);
-        }
-
         public Transform GetChild(int index)
         {
             return children[index];
@@ -376,11 +367,6 @@ namespace UnityEngine
         public IEnumerator GetEnumerator()
         {
             return children.ToList().GetEnumerator();
-        }
-
-        internal override void OnCloned()
-        {
-            throw new InvalidOperationException("transforms are rebuilt, not copied");
         }
     }
 
