@@ -164,16 +164,15 @@ public class BackendTests : GameTest
     }
 
     [Fact]
-    public void TheWorldLeaderboardAsksASignedOutPlayerToSignInAndListsTheSignedInPlayerInRed()
+    public void TheWorldLeaderboardAsksASignedOutPlayerToSignInThenListsThePlayerInRed()
     {
         Load(1);
         Click("UIManager OnLeaderboardWorldClick");
         Assert.True(Active("FacebookRewardPanel_X"));
         Assert.False(Active("LeaderboardWorldPanel"));
 
-        Load(0);
-        SignIn();
-        Load(1);
+        Click("UIManager FacebookConnect_bttn_InGame");
+        Wait(1f);
         Click("UIManager OnLeaderboardWorldClick");
         Wait(0.1f);
 

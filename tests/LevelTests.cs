@@ -169,10 +169,13 @@ public class LevelTests : GameTest
         Assert.Equal(3, Host.Scene);
         Assert.Equal(1, PlayerPrefs.GetInt("FIRST_TIME"));
 
-        Load(4);
+        Hold(1.4f);
+        Wait(1.2f);
         Hold(1.4f);
         Wait(1.2f);
         Assert.Equal(1, Host.Scene);
+        Assert.Equal(3, StatsManager.LEVEL_HIGHSCORES.Count);
+        Assert.Empty(Debug.exceptions);
     }
 
     [Fact]
