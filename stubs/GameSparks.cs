@@ -270,7 +270,7 @@ namespace GameSparks.Core
                     JSONData = new Dictionary<string, object> { { "SCORE", e.Value.SCORE }, { "LEVELS_COMPLETED", e.Value.LEVELS_COMPLETED } }
                 })
                 .ToList();
-            return new LeaderboardDataResponse(null, rows);
+            return new LeaderboardDataResponse(new GSData(new Dictionary<string, object>()), rows);
         }
     }
 }
@@ -364,11 +364,12 @@ namespace GameSparks.Api.Responses
 {
     using GameSparks.Core;
 
-    public class LogEventResponse
+    // What every answer of the backend carries: its errors, if any.
+    public class GSResponse
     {
-        readonly GSData response;
+        protected readonly GSData response;
 
-        internal LogEventResponse(GSData response)
+        internal GSResponse(GSData response)
         {
             this.response = response;
         }
@@ -381,6 +382,13 @@ namespace GameSparks.Api.Responses
         public GSData Errors
         {
             get { return response.GetGSData("error"); }
+        }
+    }
+
+    public class LogEventResponse : GSResponse
+    {
+        internal LogEventResponse(GSData response) : base(response)
+        {
         }
 
         public GSData ScriptData
@@ -394,23 +402,10 @@ namespace GameSparks.Api.Responses
         }
     }
 
-    public class AuthenticationResponse
+    public class AuthenticationResponse : GSResponse
     {
-        readonly GSData response;
-
-        internal AuthenticationResponse(GSData response)
+        internal AuthenticationResponse(GSData response) : base(response)
         {
-            this.response = response;
-        }
-
-        public bool HasErrors
-        {
-            get { return Errors != null; }
-        }
-
-        public GSData Errors
-        {
-            get { return response.GetGSData("error"); }
         }
 
         public string DisplayName
@@ -419,7 +414,7 @@ namespace GameSparks.Api.Responses
         }
     }
 
-    public class LeaderboardDataResponse
+    public class LeaderboardDataResponse : GSResponse
     {
         public class _LeaderboardData
         {
@@ -429,17 +424,9 @@ namespace GameSparks.Api.Responses
             public IDictionary<string, object> JSONData { get; internal set; }
         }
 
-        readonly GSData errors;
-
-        internal LeaderboardDataResponse(GSData errors, List<_LeaderboardData> data)
+        internal LeaderboardDataResponse(GSData response, List<_LeaderboardData> data) : base(response)
         {
-            this.errors = errors;
             Data = data;
-        }
-
-        public bool HasErrors
-        {
-            get { return errors != null; }
         }
 
         public IEnumerable<_LeaderboardData> Data { get; private set; }
