@@ -2,14 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
 /// The player's acts, one typed line each:
-/// click OBJECT METHOD [ARG], press X Y, move X Y, release, key NAME, wait SECONDS, show.
+/// click BUTTON, slide SLIDER VALUE, press X Y, move X Y, release, key NAME, wait SECONDS, show.
 /// </summary>
 public static class Commands
 {
@@ -23,7 +22,11 @@ public static class Commands
             switch (words[0])
             {
                 case "click":
-                    Click(words[1], words[2], words.Count > 3 ? words[3] : null, output);
+                    Click(words[1], output);
+                    Host.Frame();
+                    break;
+                case "slide":
+                    Slide(words[1], Number(words[2]), output);
                     Host.Frame();
                     break;
                 case "press":
@@ -60,68 +63,37 @@ public static class Commands
         catch (Exception e)
         {
             // A script's exception is logged and the game goes on, as in the engine.
-            e = e is TargetInvocationException ? e.InnerException : e;
             output.WriteLine(e.GetType().Name + ": " + e.Message);
         }
     }
 
-    /// <summary>
-    /// As a button's OnClick: the public method on a component of the object (or the object's own,
-    /// SetActive), with its argument converted to the parameter's type.
-    /// </summary>
-    static void Click(string name, string method, string arg, TextWriter output)
+    // A press on a shown button runs its OnClick list, only while it is interactable.
+    static void Click(string name, TextWriter output)
     {
-        GameObject go = Find(name, method == "SetActive");
-        if (go == null)
-        {
-            output.WriteLine("no active object named " + name);
-            return;
-        }
-        int count = arg == null ? 0 : 1;
-        foreach (Type type in Targets())
-        {
-            object target = go;
-            if (type != typeof(GameObject))
-            {
-                Component component = go.GetComponent(type);
-                if (component == null)
-                    continue;
-                target = component;
-            }
-            foreach (MethodInfo info in type.GetMethods(BindingFlags.Public | BindingFlags.Instance))
-            {
-                if (info.Name != method || info.GetParameters().Length != count)
-                    continue;
-                object[] args = count == 0 ? new object[0]
-                    : new[] { Convert.ChangeType(arg, info.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) };
-                info.Invoke(target, args);
-                return;
-            }
-        }
-        output.WriteLine("no method " + method + (count == 0 ? "()" : "(ARG)") + " on " + name);
+        Button button = Shown<Button>(name);
+        if (button == null)
+            output.WriteLine("no button named " + name + " on the screen");
+        else if (!button.interactable)
+            output.WriteLine(name + " can't be pressed now");
+        else
+            button.onClick.Invoke();
     }
 
-    // The game's own components first, then the engine's, then GameObject.
-    static IEnumerable<Type> Targets()
+    static void Slide(string name, float value, TextWriter output)
     {
-        foreach (Assembly assembly in new[] { typeof(LevelManager).Assembly, typeof(GameObject).Assembly })
-            foreach (Type type in assembly.GetExportedTypes())
-                if (typeof(Component).IsAssignableFrom(type))
-                    yield return type;
-        yield return typeof(GameObject);
+        Slider slider = Shown<Slider>(name);
+        if (slider == null)
+            output.WriteLine("no slider named " + name + " on the screen");
+        else
+            slider.value = value;
     }
 
-    // An active object by name; for SetActive also a closed one right under an active object.
-    static GameObject Find(string name, bool closedToo)
+    // The component on an active object of that name.
+    static T Shown<T>(string name) where T : Component
     {
         foreach (GameObject go in Host.ActiveObjects())
-            if (go.name == name)
-                return go;
-        if (closedToo)
-            foreach (GameObject go in Host.ActiveObjects())
-                foreach (Transform child in go.transform)
-                    if (child.name == name)
-                        return child.gameObject;
+            if (go.name == name && go.GetComponent<T>() != null)
+                return go.GetComponent<T>();
         return null;
     }
 
@@ -135,6 +107,9 @@ public static class Commands
             string shown = text != null ? text.text : tmp != null ? tmp.text : null;
             if (!string.IsNullOrEmpty(shown))
                 output.WriteLine(go.name + ": " + shown);
+            Button button = go.GetComponent<Button>();
+            if (button != null)
+                output.WriteLine("button " + go.name + (button.interactable ? "" : " (greyed out)"));
         }
     }
 

@@ -46,13 +46,16 @@ public static class Scenes
         purchaser.levelManager = levelManager;
         Make("GameSparksManager", null, typeof(GameSparksManager), typeof(GameSparksUnity));
         Add<TargetFrameRate>("TargetFrameRate", null);
-        Add<HandleStartScene>("HandleStartScene", ui).levelManager = levelManager;
+        HandleStartScene start = Add<HandleStartScene>("StartButton", ui);
+        start.levelManager = levelManager;
+        start.gameObject.AddComponent<Button>().onClick.AddListener(start.SelectLevel);
+        OnClick("RestorePurchasesButton", ui, purchaser.RestorePurchases);
 
         LoginUI login = Add<LoginUI>("LoginManager", null);
         login.databaseManager = database;
         login.levelManager = levelManager;
-        login.playButton = Add<Button>("PlayButton", ui);
-        login.facebookLoginButton = Add<Button>("FacebookLoginButton", ui);
+        login.playButton = OnClick("PlayButton", ui, login.Play_bttn);
+        login.facebookLoginButton = OnClick("FacebookLoginButton", ui, login.FacebookConnect_bttn);
         Off(login.facebookLoginButton.gameObject);
         login.loadingHolder = Off(Make("LoadingHolder", ui));
         login.loadingHolderAuthenticated = Make("LoadingHolderAuthenticated", ui);
@@ -69,24 +72,28 @@ public static class Scenes
         GameObject managers = Make("UIManager", ui, typeof(UIManager), typeof(DailyRewardManager), typeof(AudioSource));
         UIManager uim = managers.GetComponent<UIManager>();
         uim.gradBackground = gradient;
-        uim.heart = Make("Heart", ui);
+        uim.heart = OnClick("Heart", ui, uim.HandleNotEnoughLives).gameObject;
         uim.numberOfLivesLabel = Label("LivesLabel", uim.heart.transform);
         uim.livesTimeCounterLabel = Label("LivesTimeLabel", uim.heart.transform);
-        uim.crystal = Make("Crystal", ui);
+        uim.crystal = OnClick("Crystal", ui, () => uim.ShowCrystalStore(false)).gameObject;
         uim.CrystalAmountLabel = Label("CrystalLabel", uim.crystal.transform);
         // The iPhone X layout's widgets, shown on those models only.
-        uim.heart_x = Off(Make("Heart_X", ui));
+        uim.heart_x = Off(OnClick("Heart_X", ui, uim.HandleNotEnoughLives).gameObject);
         Label("LivesLabel_X", uim.heart_x.transform);
         Label("LivesTimeLabel_X", uim.heart_x.transform);
-        uim.crystal_x = Off(Make("Crystal_X", ui));
+        uim.crystal_x = Off(OnClick("Crystal_X", ui, () => uim.ShowCrystalStore(false)).gameObject);
         Make("CrystalIcon_X", uim.crystal_x.transform, typeof(Image));
         Label("CrystalLabel_X", uim.crystal_x.transform);
         uim.chapterHeading = Label("ChapterHeading", ui);
-        uim.moonImage = Add<Image>("Moon", ui);
+        uim.moonImage = OnClick("Moon", ui, uim.OnMoonClick, typeof(Image)).GetComponent<Image>();
         uim.CompletedColour = new Color(1f, 0.8f, 0.3f);
         uim.totalKarmaLabel = Label("TotalKarmaLabel", ui);
         uim.karmaForLevelLabel = Label("KarmaForLevelLabel", ui);
         uim.menuAnimator = Add<Animator>("Menu", ui);
+        OnClick("MenuButton", ui, uim.OnMenuClick);
+        OnClick("WorldLeaderboardButton", uim.menuAnimator.transform, uim.OnLeaderboardWorldClick);
+        OnClick("FriendsLeaderboardButton", uim.menuAnimator.transform, uim.OnLeaderboardFriendClick);
+        OnClick("SoundButton", uim.menuAnimator.transform, uim.OnSoundClick);
         uim.rewardCounter = Off(Make("RewardCounter", ui));
         Label("RewardCounterLabel", uim.rewardCounter.transform);
         uim.ScrollingTutorialBubble = Off(Make("ScrollingTutorialBubble", ui, typeof(Animator)));
@@ -96,12 +103,15 @@ public static class Scenes
         uim.dialogueInternetConnectivity = Dialog("DialogueInternetConnectivity", ui);
         uim.FacebookRewardPanel = Dialog("FacebookRewardPanel", ui);
         uim.FacebookRewardPanel_X = Dialog("FacebookRewardPanel_X", ui);
+        OnClick("CollectButton", uim.FacebookRewardPanel.transform, uim.ReloadHomeScreen);
+        OnClick("ConnectButton", uim.FacebookRewardPanel_X.transform, uim.FacebookConnect_bttn_InGame);
         uim.storePanel = Store(ui, uim.dialogueSuccess);
         uim.outOfLivesPanel = OutOfLives("OutOfLives", ui, uim.storePanel);
         uim.BuyLivesPanel = OutOfLives("BuyLivesPanel", ui, uim.storePanel);
         uim.transitionPanel = Off(Make("TransitionPanel", ui, typeof(Animator)));
         uim.levelSelectedLabel = Label("LevelSelectedLabel", uim.transitionPanel.transform);
         uim.chapterSelectedLabel = Label("ChapterSelectedLabel", uim.transitionPanel.transform);
+        Close(uim.transitionPanel);
 
         GameObject world = Off(Make("LeaderboardWorldPanel", ui, typeof(WorldLeaderboardManager), typeof(Animator)));
         WorldLeaderboardManager worldBoard = world.GetComponent<WorldLeaderboardManager>();
@@ -112,6 +122,7 @@ public static class Scenes
         Transform levels = Label("Levels", Add<TextMeshProUGUI>("Name", row).transform).transform;
         Make("LevelsIcon", levels, typeof(Image));
         Label("Rank", row);
+        Close(world);
         uim.leaderboardWorldPanel = world;
 
         GameObject friends = Off(Make("LeaderboardFriendPanel", ui, typeof(FriendsLeaderboardManager), typeof(Animator)));
@@ -121,23 +132,29 @@ public static class Scenes
         Label("Score", friendsBoard.leaderboardHolder.transform);
         Label("Name", friendsBoard.leaderboardHolder.transform);
         Label("Place", friendsBoard.leaderboardHolder.transform);
+        OnClick("InviteButton", friends.transform, friendsBoard.AppRequest);
+        Close(friends);
         uim.leaderboardFriendPanel = friends;
 
         SoundPanel sound = Add<SoundPanel>("SoundPanel", ui);
         sound.bgmSlider = Add<Slider>("BGMSlider", sound.transform);
         sound.sfxSlider = Add<Slider>("SFXSlider", sound.transform);
+        sound.bgmSlider.onValueChanged.AddListener(value => sound.OnSliderValueChange());
+        sound.sfxSlider.onValueChanged.AddListener(value => sound.OnSliderValueChange());
+        OnClick("SoundOkButton", sound.transform, sound.OK_Bttn).onClick.AddListener(() => sound.gameObject.SetActive(false));
+        Close(sound.gameObject);
         uim.soundPanel = Off(sound.gameObject);
 
         DailyRewardManager drm = managers.GetComponent<DailyRewardManager>();
         drm.fadeOutPanelAnimator = fade;
         drm.clips = Clips(4);
         drm.showRewards_NotLoginPanel = Dialog("ShowRewardsNotLoginPanel", ui);
-        drm.facebookLoginRecButton = Make("FacebookLoginRecButton", ui, typeof(Button));
+        drm.facebookLoginRecButton = OnClick("FacebookLoginRecButton", ui, drm.ShowFacebookShouldLogIn).gameObject;
         drm.dailyRewardPanel = Off(Make("DailyRewardPanel", ui, typeof(Animator)));
         Transform reward = drm.dailyRewardPanel.transform;
-        drm.giftBox = Make("GiftBox", reward, typeof(Animator));
+        drm.giftBox = OnClick("GiftBox", reward, drm.PressOnGiftBox, typeof(Animator)).gameObject;
         drm.flash = Off(Make("Flash", reward, typeof(Animator)));
-        drm.exitButton = Off(Make("ExitButton", reward, typeof(Button)));
+        drm.exitButton = Off(OnClick("ExitButton", reward, () => drm.dailyRewardPanel.SetActive(false)).gameObject);
         drm.rewardContainer = Off(Make("RewardContainer", reward));
         drm.amountRewardedLabel = Add<TextMeshProUGUI>("AmountRewardedLabel", drm.rewardContainer.transform);
 
@@ -151,6 +168,7 @@ public static class Scenes
         scroller.levelsPrefab = Host.Asset(Make("Level", null, typeof(Levels), typeof(Image)));
         scroller.ScrollingTutorialBubble = uim.ScrollingTutorialBubble;
         carousel.GetComponent<ScrollDrag>().scroller = scroller;
+        OnClick("PlayLevelButton", uim.transitionPanel.transform, scroller.OnSelectLevel);
 
         // Two sky layouts (iPhone X, other phones), each with a star per level and two more.
         Transform sky = Make("Stars", ui, typeof(StarsBlinker)).transform;
@@ -164,6 +182,8 @@ public static class Scenes
         PromotionalPurchaseManager promo = Add<PromotionalPurchaseManager>("PromotionalPurchaseManager", ui);
         promo.canvas = ui.gameObject;
         promo.StarterPromoPanel = Off(Make("StarterPurchasePanel", ui));
+        OnClick("StarterBuyButton", promo.StarterPromoPanel.transform, promo.BuyStarterPromo);
+        Close(promo.StarterPromoPanel);
         promo.PromoPanel = Off(Make("PromoPanel", ui));
         Make("PromoBackground", promo.PromoPanel.transform);
         Transform offer = Make("PromoOffer", promo.PromoPanel.transform).transform;
@@ -172,6 +192,7 @@ public static class Scenes
         Label("Usual Price", offer);
         Label("Desc", offer);
         Label("Price", Make("Buy", offer, typeof(Button)).transform);
+        Close(promo.PromoPanel);
         promo.ShieldSprite = new Sprite();
         promo.SlowTimeSprite = new Sprite();
         promo.EnergySprite = new Sprite();
@@ -179,8 +200,10 @@ public static class Scenes
     }
 
     /// <summary>
-    /// A level on the one plain layout: the player at the origin, two kids on the way to the portal
-    /// and an enemy above the path firing down across it. Build indexes 2 to 4 add the tutorial.
+    /// A level: the player at the origin, two kids on the way to the portal and an enemy above the
+    /// path firing down across it. From level 6 on, each level adds one piece below the path, in
+    /// turn by its number: a teleport pair, a following kid, a triangle, a stalking enemy. Build
+    /// indexes 2 to 4 add the tutorial.
     /// </summary>
     public static void Level(int buildIndex)
     {
@@ -229,6 +252,11 @@ public static class Scenes
         stage.shieldPanel = Off(Make("ShieldPanel", ui, typeof(Animator)));
         stage.abilitiesPanel = Off(Make("AbilitiesPanel", ui, typeof(AbilitiesPanel), typeof(Animator)));
         stage.abilitiesPanel.GetComponent<AbilitiesPanel>().storePanel = store;
+        stage.abilitiesPanel.GetComponent<Animator>().closingClips.Add("Exit");
+        OnClick("ShieldButton", stage.abilitiesPanel.transform, stage.POWERUP_Shield);
+        OnClick("EnergyButton", stage.abilitiesPanel.transform, stage.POWERUP_Energy);
+        OnClick("SlowTimeButton", stage.abilitiesPanel.transform, stage.POWERUP_SlowTime);
+        Close(stage.abilitiesPanel);
         stage.dialogueInternetCon = Dialog("DialogueInternetConnectivity", ui);
 
         TouchPowerUp touch = Make("TouchArea", ui, typeof(TouchPowerUp), typeof(AudioSource)).GetComponent<TouchPowerUp>();
@@ -249,17 +277,49 @@ public static class Scenes
         for (int i = 1; i <= 2; i++)
             Body("Kid " + i, new Vector3(2 * i, 0, 0), "InactiveKid", typeof(InactiveKid), typeof(Animator)).GetComponent<InactiveKid>().particle = kidParticle;
 
+        int level = buildIndex - 1;
+        if (level > 5 && level % 4 == 2)
+        {
+            // A reach above 1 lets a walk-in enter while the teleport is armed.
+            Teleport entry = Body("Teleport", new Vector3(0, -3, 0), null, typeof(Teleport), typeof(Animator)).GetComponent<Teleport>();
+            Teleport exit = Body("Teleport (1)", new Vector3(6, -3, 0), null, typeof(Teleport), typeof(Animator)).GetComponent<Teleport>();
+            entry.partner = exit;
+            exit.partner = entry;
+            entry.GetComponent<CircleCollider2D>().radius = exit.GetComponent<CircleCollider2D>().radius = 1f;
+        }
+        else if (level > 5 && level % 4 == 3)
+        {
+            Kid kid = Body("Kid", new Vector3(-2, 0, 0), null, typeof(Kid), typeof(Rigidbody2D), typeof(Animator), typeof(SpriteRenderer)).GetComponent<Kid>();
+            kid.deathSprite = new Sprite();
+            kid.shieldDeactivate = player.shieldDeactivate;
+            kid.shieldDeactivate_Particle = player.shieldDeactivate_Particle;
+            kid.PS_DeathParticle = player.PS_DeathParticle;
+        }
+        else if (level > 5 && level % 4 == 0)
+            Body("Triangle", new Vector3(0, -3, 0), "Triangle");
+        else if (level > 5)
+        {
+            Enemy stalker = Make("StalkingEnemy", null, typeof(Enemy), typeof(SpriteRenderer)).GetComponent<Enemy>();
+            stalker.transform.localPosition = new Vector3(3, -3, 0);
+            stalker.frequency = 0.5f;
+            stalker.bullet = enemy.bullet;
+            stalker.STALKING = true;
+        }
+
         GameObject win = Make("WinPanel", ui, typeof(WinScene), typeof(AudioSource));
         WinScene winScene = win.GetComponent<WinScene>();
         winScene.stageManager = stage;
-        winScene.nextButton = Add<Button>("NextButton", win.transform);
-        winScene.replayButton = Add<Button>("ReplayButton", win.transform);
-        winScene.homeButton = Add<Button>("HomeButton", win.transform);
-        winScene.ShareButton = Make("ShareButton", win.transform, typeof(Button));
+        winScene.nextButton = OnClick("NextButton", win.transform, winScene.Next);
+        winScene.replayButton = OnClick("ReplayButton", win.transform, winScene.Replay);
+        winScene.homeButton = OnClick("HomeButton", win.transform, winScene.Home);
+        // Greyed out until the score has counted up.
+        winScene.nextButton.interactable = winScene.replayButton.interactable = winScene.homeButton.interactable = false;
         winScene.energySlider = Add<Slider>("WinEnergySlider", win.transform);
         winScene.levelLabel = Label("WinLevelLabel", win.transform);
         winScene.karmaText = Label("KarmaText", win.transform);
         winScene.firstTimeReward = Off(Make("FirstTimeReward", win.transform, typeof(Animator)));
+        winScene.firstTimeReward.GetComponent<Animator>().closingClips.Add("Exit");
+        winScene.ShareButton = OnClick("ShareButton", winScene.firstTimeReward.transform, winScene.ShareButtonClick).gameObject;
         stage.winScene = winScene;
         portal.winPanel = Off(win);
 
@@ -267,18 +327,21 @@ public static class Scenes
         gameOver.levelLabel = Label("GameOverLevelLabel", gameOver.transform);
         gameOver.amountOfLivesLeft = Label("LivesLeftLabel", gameOver.transform);
         gameOver.livesTimeCounterLabel = Label("GameOverLivesTimeLabel", gameOver.transform);
-        gameOver.homeButton = Add<Button>("GameOverHomeButton", gameOver.transform);
-        gameOver.replayButton = Add<Button>("GameOverReplayButton", gameOver.transform);
+        gameOver.homeButton = OnClick("GameOverHomeButton", gameOver.transform, gameOver.Home);
+        gameOver.replayButton = OnClick("GameOverReplayButton", gameOver.transform, gameOver.Replay);
         gameOver.OutOfLivesPanel = outOfLives;
         player.gameOverPanel = Off(gameOver.gameObject);
 
         if (buildIndex <= 4)
         {
-            Add<TutorialScript>("TutorialHandler", null);
-            Transform holder = Make("TutSteps", Make("TutPanel", ui, typeof(Animator)).transform).transform;
+            TutorialScript tutorial = Add<TutorialScript>("TutorialHandler", null);
+            Animator panel = Add<Animator>("TutPanel", ui);
+            panel.closingClips.Add("Exit");
+            Transform holder = Make("TutSteps", panel.transform).transform;
             Make("TutStep0", holder);
             Make("TutStep1", holder);
             Off(Make("TutStep2", holder));
+            OnClick("TutNextButton", panel.transform, tutorial.Tutorial2Transition);
             if (buildIndex == 2)
             {
                 Make("SpeechBubble", ui);
@@ -303,6 +366,20 @@ public static class Scenes
         return Make(name, parent, typeof(T)).GetComponent<T>();
     }
 
+    // A button whose OnClick list calls the handler, as the editor wires it.
+    static Button OnClick(string name, Transform parent, Action handler, params Type[] components)
+    {
+        Button button = Make(name, parent, components).AddComponent<Button>();
+        button.onClick.AddListener(handler);
+        return button;
+    }
+
+    // A panel's close button.
+    static void Close(GameObject panel)
+    {
+        OnClick(panel.name + "Close", panel.transform, () => panel.SetActive(false));
+    }
+
     static Text Label(string name, Transform parent)
     {
         return Add<Text>(name, parent);
@@ -317,7 +394,9 @@ public static class Scenes
     // A pop-up dialogue, closed until a script opens it.
     static GameObject Dialog(string name, Transform parent)
     {
-        return Off(Make(name, parent, typeof(DialoguePopUp), typeof(Animator)));
+        GameObject dialog = Make(name, parent, typeof(DialoguePopUp), typeof(Animator));
+        Close(dialog);
+        return Off(dialog);
     }
 
     // A world object with a trigger circle, at a point.
@@ -350,9 +429,11 @@ public static class Scenes
         StoreManager store = Make("StorePanel", parent, typeof(StoreManager), typeof(Animator)).GetComponent<StoreManager>();
         store.titleLabel = Add<TextMeshProUGUI>("StoreTitle", store.transform);
         store.descLabel = Add<TextMeshProUGUI>("StoreDesc", store.transform);
-        store.cost_500 = Add<TextMeshProUGUI>("Cost500", store.transform);
-        store.cost_2000 = Add<TextMeshProUGUI>("Cost2000", store.transform);
-        store.cost_5000 = Add<TextMeshProUGUI>("Cost5000", store.transform);
+        OnClick("BuyMaxLives", store.transform, () => store.BuyLives(0));
+        store.cost_500 = Add<TextMeshProUGUI>("Cost500", OnClick("Buy500", store.transform, () => store.BuyLives(1)).transform);
+        store.cost_2000 = Add<TextMeshProUGUI>("Cost2000", OnClick("Buy2000", store.transform, () => store.BuyLives(2)).transform);
+        store.cost_5000 = Add<TextMeshProUGUI>("Cost5000", OnClick("Buy5000", store.transform, () => store.BuyLives(3)).transform);
+        Close(store.gameObject);
         store.purchaseSuccessDialogue = success;
         return Off(store.gameObject);
     }
@@ -361,7 +442,10 @@ public static class Scenes
     {
         OutOfLivesPanel panel = Make(name, parent, typeof(OutOfLivesPanel), typeof(Animator)).GetComponent<OutOfLivesPanel>();
         panel.storePanel = store;
-        panel.cost = Label(name + "Cost", panel.transform);
+        panel.cost = Label(name + "Cost", OnClick(name + "Buy", panel.transform, panel.BuyLives).transform);
+        OnClick(name + "BuyWithCrystals", panel.transform, panel.BuyLivesWithCrystals);
+        Close(panel.gameObject);
+        panel.GetComponent<Animator>().closingClips.Add("PopOut_PopUpPanel");
         return Off(panel.gameObject);
     }
 

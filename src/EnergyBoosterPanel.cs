@@ -32,7 +32,7 @@ public class EnergyBoosterPanel : MonoBehaviour
 
         if (time.Seconds >= 11)
         {
-            StageManager.ENERGY_MULTIPLIER = 1.0f;
+            StageManager.ENERGY_MULTIPLIER = 1.5f;
             StageManager.POWER_UP_ACTIVE = false;
             TouchPowerUp.POWER_UP_ACTIVE = false;
 

@@ -67,6 +67,8 @@ public class Kid : MonoBehaviour {
 				// for all.
 				if (Player.HAS_SHIELD)
 				{
+					TouchPowerUp.POWER_UP_ACTIVE = false;
+					StageManager.POWER_UP_ACTIVE = false;
 					GameObject.Find("ShieldPanel").SetActive(false);
 					Player.HAS_SHIELD = false;
 					GameObject shieldDeactivate = (GameObject)Instantiate(this.shieldDeactivate, transform.position, Quaternion.identity);

@@ -51,7 +51,7 @@ public class BackendTests : GameTest
         Assert.Equal(new List<int> { 80 }, record.LEVEL_HIGHSCORES);
         Assert.Equal(600, record.CRYSTALS);
         Load(1);
-        Click("UIManager OnLeaderboardWorldClick");
+        Click("WorldLeaderboardButton");
         Wait(0.1f);
         Assert.Equal("80", GameObject.Find("WorldContent").transform.GetChild(0).GetChild(0).GetComponent<Text>().text);
     }
@@ -135,13 +135,15 @@ public class BackendTests : GameTest
         GameObject.Find("Canvas").transform.Find("DailyRewardPanel").gameObject.SetActive(true);
 
         for (int i = 0; i < 3; i++)
-            Click("UIManager PressOnGiftBox");
+            Click("GiftBox");
         Assert.True(Active("GiftBox"));
-        Click("UIManager PressOnGiftBox");
+        Click("GiftBox");
 
         Assert.False(Active("GiftBox"));
         Assert.True(Active("RewardContainer"));
-        Click("UIManager ShowFacebookShouldLogIn");
+        Click("ExitButton");
+        Assert.False(Active("DailyRewardPanel"));
+        Click("FacebookLoginRecButton");
         Assert.True(Active("ShowRewardsNotLoginPanel"));
     }
 
@@ -166,13 +168,16 @@ public class BackendTests : GameTest
     public void TheWorldLeaderboardAsksASignedOutPlayerToSignInThenListsThePlayerInRed()
     {
         Load(1);
-        Click("UIManager OnLeaderboardWorldClick");
+        Click("WorldLeaderboardButton");
         Assert.True(Active("FacebookRewardPanel_X"));
         Assert.False(Active("LeaderboardWorldPanel"));
 
-        Click("UIManager FacebookConnect_bttn_InGame");
+        Click("ConnectButton");
         Wait(1f);
-        Click("UIManager OnLeaderboardWorldClick");
+        Click("CollectButton");
+        Assert.Contains("FadeIn", Find<Animator>("FadeOutPanel").triggers);
+        Wait(0.7f);
+        Click("WorldLeaderboardButton");
         Wait(0.1f);
 
         Transform row = GameObject.Find("WorldContent").transform.GetChild(0);
@@ -191,7 +196,7 @@ public class BackendTests : GameTest
         Find<DataManager>("DataManager").Save();
         Load(1);
 
-        Click("UIManager OnLeaderboardFriendClick");
+        Click("FriendsLeaderboardButton");
         Wait(0.1f);
 
         Transform row = GameObject.Find("FriendContent").transform.GetChild(0);
@@ -201,7 +206,7 @@ public class BackendTests : GameTest
 
         string log = Logged(() =>
         {
-            Click("LeaderboardFriendPanel AppRequest");
+            Click("InviteButton");
             Wait(0.1f);
         });
         Assert.Contains("request", log);

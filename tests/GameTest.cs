@@ -58,14 +58,27 @@ public abstract class GameTest : IDisposable
         return GameObject.Find(name).GetComponent<T>();
     }
 
-    protected static void Click(string line)
+    /// <summary>
+    /// Presses the shown button of that name, as the player's finger does.
+    /// </summary>
+    protected static void Click(string button)
     {
-        Commands.Execute("click " + line, TextWriter.Null);
+        Commands.Execute("click \"" + button + "\"", TextWriter.Null);
+    }
+
+    /// <summary>
+    /// What the example answers to a typed line.
+    /// </summary>
+    protected static string Typed(string line)
+    {
+        var answer = new StringWriter();
+        Commands.Execute(line, answer);
+        return answer.ToString();
     }
 
     protected static void SignIn()
     {
-        Click("LoginManager FacebookConnect_bttn");
+        Click("FacebookLoginButton");
         Wait(0.3f);
     }
 
@@ -80,13 +93,13 @@ public abstract class GameTest : IDisposable
     }
 
     /// <summary>
-    /// Holds the joystick pushed fully right for the given time.
+    /// Holds the joystick pushed fully to a side (right unless told) for the given time.
     /// </summary>
-    protected static void Hold(float seconds)
+    protected static void Hold(float seconds, float x = 200, float y = 100)
     {
         Host.Press(100, 100);
         Host.Frame();
-        Host.Move(200, 100);
+        Host.Move(x, y);
         Wait(seconds);
         Host.Release();
         Host.Frame();

@@ -32,7 +32,8 @@ public class HomeTests : GameTest
         Assert.Equal("prologue", Find<Text>("ChapterHeading").text);
         Assert.Equal(Color.white, Find<Image>("Moon").color);
 
-        Click("LevelScroller OnSelectLevel");
+        Click("Moon");
+        Click("PlayLevelButton");
         Wait(0.7f);
 
         Assert.Equal(4, Host.Scene);
@@ -63,7 +64,8 @@ public class HomeTests : GameTest
         StatsManager.LIVES = 0;
         Load(1);
 
-        Click("LevelScroller OnSelectLevel");
+        Click("Moon");
+        Click("PlayLevelButton");
         Wait(0.7f);
 
         Assert.Equal(1, Host.Scene);
@@ -82,37 +84,38 @@ public class HomeTests : GameTest
         Assert.StartsWith("9:5", Find<Text>("LivesTimeLabel").text);
         Assert.Equal(3, GameObject.Find("Stars_Default").transform.Cast<Transform>().Count(star => star.gameObject.activeSelf));
 
-        Click("UIManager OnMenuClick");
-        Click("UIManager OnMenuClick");
+        Click("MenuButton");
+        Click("MenuButton");
         Assert.Equal(new List<string> { "Activate", "Deactivate" }, Find<Animator>("Menu").triggers);
 
-        Click("UIManager OnMoonClick");
+        Click("Moon");
         Assert.Equal("LEVEL 4", Find<Text>("LevelSelectedLabel").text);
-        Click("UIManager OnSoundClick");
+        Click("SoundButton");
         Assert.True(Active("SoundPanel"));
-        Click("UIManager ShowCrystalStore false");
+        Click("Crystal");
         Assert.Equal("CRYSTALS", Find<TextMeshProUGUI>("StoreTitle").text);
-
-        Click("UIManager ReloadHomeScreen");
-        Wait(0.7f);
-        Assert.Equal(1, Host.Scene);
+        Click("StorePanelClose");
         Assert.False(Active("StorePanel"));
     }
 
     [Fact]
     public void LivesAreBoughtWithCrystalsAndTooFewCrystalsOpenTheStore()
     {
-        StatsManager.CRYSTALS = 350;
+        StatsManager.CRYSTALS = 250;
         Load(1);
-        Click("UIManager HandleNotEnoughLives");
+        Click("Heart");
 
-        Click("OutOfLives BuyLivesWithCrystals");
+        Click("OutOfLivesBuyWithCrystals");
+        Assert.Equal("BUY CRYSTALS", Find<TextMeshProUGUI>("StoreTitle").text);
+        Assert.Equal(10, StatsManager.LIVES);
+        Click("StorePanelClose");
+        StatsManager.CRYSTALS = 350;
+        Click("OutOfLivesBuyWithCrystals");
 
         Assert.Equal(30, StatsManager.LIVES);
         Assert.Equal(50, StatsManager.CRYSTALS);
         Assert.True(Active("DialogueSuccess"));
-        Click("OutOfLives BuyLivesWithCrystals");
-        Assert.Equal("BUY CRYSTALS", Find<TextMeshProUGUI>("StoreTitle").text);
+        Assert.False(Active("OutOfLives"));
         Launch();
         Assert.Equal(30, StatsManager.LIVES);
         Assert.Equal(50, StatsManager.CRYSTALS);
@@ -122,14 +125,14 @@ public class HomeTests : GameTest
     public void TheStoreShowsPricesAndAnUnpaidPurchaseChangesNothing()
     {
         Load(1);
-        Click("UIManager ShowCrystalStore false");
+        Click("Crystal");
         Wait(0.1f);
         Assert.Equal("USD 1.99", Find<TextMeshProUGUI>("Cost500").text);
         Assert.Equal("USD 3.99", Find<TextMeshProUGUI>("Cost5000").text);
 
-        Click("StorePanel BuyLives 1");
-        Click("UIManager HandleNotEnoughLives");
-        Click("OutOfLives BuyLives");
+        Click("Buy500");
+        Click("Heart");
+        Click("OutOfLivesBuy");
         Wait(0.1f);
 
         Assert.Equal("USD 0.99", Find<Text>("OutOfLivesCost").text);
@@ -139,24 +142,24 @@ public class HomeTests : GameTest
     }
 
     [Theory]
-    [InlineData(0, 20, 0)]
-    [InlineData(1, 0, 500)]
-    [InlineData(2, 0, 2000)]
-    [InlineData(3, 0, 5000)]
-    public void AnAcceptedPurchaseGrantsItsProductAndIsSaved(int index, int lives, int crystals)
+    [InlineData("BuyMaxLives", 20, 0)]
+    [InlineData("Buy500", 0, 500)]
+    [InlineData("Buy2000", 0, 2000)]
+    [InlineData("Buy5000", 0, 5000)]
+    public void AnAcceptedPurchaseGrantsItsProductAndIsSaved(string button, int lives, int crystals)
     {
         Load(1);
-        Click("UIManager HandleNotEnoughLives");
-        Click("UIManager ShowCrystalStore false");
+        Click("Heart");
+        Click("Crystal");
         UnityPurchasing.AcceptNextPurchase();
 
-        Click("StorePanel BuyLives " + index);
+        Click(button);
         Wait(0.1f);
 
         Assert.Equal(10 + lives, StatsManager.LIVES);
         Assert.Equal(100 + crystals, StatsManager.CRYSTALS);
         Assert.True(Active("DialogueSuccess"));
-        Assert.Equal(index != 0, Active("OutOfLives"));
+        Assert.Equal(lives == 0, Active("OutOfLives"));
         Launch();
         Assert.Equal(100 + crystals, StatsManager.CRYSTALS);
     }
@@ -168,7 +171,7 @@ public class HomeTests : GameTest
         Load(1);
         UnityPurchasing.AcceptNextPurchase();
 
-        Click("PromotionalPurchaseManager BuyStarterPromo");
+        Click("StarterBuyButton");
         Wait(0.1f);
 
         Assert.True(StatsManager.STARTER_PROMO);
@@ -181,7 +184,7 @@ public class HomeTests : GameTest
     [Fact]
     public void RestoringPurchasesIsNotSupportedHere()
     {
-        string log = Logged(() => Click("Purchaser RestorePurchases"));
+        string log = Logged(() => Click("RestorePurchasesButton"));
 
         Assert.Contains("Not supported on this platform", log);
     }
@@ -190,17 +193,21 @@ public class HomeTests : GameTest
     public void TheSoundSlidersChangeTheVolumesAndOkSavesThem()
     {
         Load(1);
-        Click("UIManager OnSoundClick");
+        Wait(0.5f);
+        Click("SoundButton");
         Assert.Equal(1f, Find<Slider>("BGMSlider").value);
 
-        Find<Slider>("BGMSlider").value = 0.3f;
-        Find<Slider>("SFXSlider").value = 0.6f;
-        Click("SoundPanel OnSliderValueChange");
-        Wait(0.5f);
+        Typed("slide BGMSlider 0.3");
+        Typed("slide SFXSlider 0.6");
 
         Assert.Equal(0.3f, Find<AudioSource>("AudioSource").volume);
         Assert.Equal(0.6f, AudioScript.SFX_LEVEL);
-        Click("SoundPanel OK_Bttn");
+        Click("SoundPanelClose");
+        Click("SoundButton");
+        Assert.Equal(1f, AudioScript.BGM_LEVEL);
+        Typed("slide BGMSlider 0.3");
+        Click("SoundOkButton");
+        Assert.False(Active("SoundPanel"));
         Launch();
         Assert.Equal(0.3f, AudioScript.BGM_LEVEL);
         Assert.Equal(0.3f, Find<AudioSource>("AudioSource").volume);

@@ -40,6 +40,13 @@ public class LevelTests : GameTest
         Wait(1.2f);
     }
 
+    // A double tap opens the abilities; the button buys one.
+    static void BuyPowerUp(string button)
+    {
+        DoubleTap();
+        Click(button);
+    }
+
     [Fact]
     public void ThePlayerMovesAndSpendsEnergyOnlyWhileTheJoystickIsHeld()
     {
@@ -95,15 +102,67 @@ public class LevelTests : GameTest
     [Fact]
     public void AStalkingEnemyAimsAtThePlayerAndItsBulletsRunOnRealTime()
     {
-        Play(5);
-        GameObject.Find("Enemy").GetComponent<Enemy>().STALKING = true;
+        Play(9);
 
         Host.Press(100, 100);
         Wait(0.5f);
 
-        Assert.Equal(225f, GameObject.Find("Enemy").transform.localEulerAngles.z, 2);
-        Transform bullet = Bullets().Single();
-        Assert.InRange(Vector3.Distance(new Vector3(3, 3, 0), bullet.position), 0.5f, 1.2f);
+        Assert.Equal(135f, GameObject.Find("StalkingEnemy").transform.localEulerAngles.z, 2);
+        Transform bullet = Bullets().Single(b => b.position.y < 0);
+        Assert.InRange(Vector3.Distance(new Vector3(3, -3, 0), bullet.position), 0.5f, 1.2f);
+        Assert.Equal(new Vector3(3, 3, 0), Bullets().Single(b => b.position.y > 0).position);
+    }
+
+    [Fact]
+    public void WalkingIntoATeleportCarriesThePlayerToItsPartner()
+    {
+        Play(6);
+
+        Hold(0.6f, 100, 0);
+
+        Assert.Equal(6f, Player.position.x, 3);
+        Assert.InRange(Player.position.y, -3.6f, -3f);
+    }
+
+    [Fact]
+    public void AFollowingKidMovesOnlyWhileTheJoystickIsHeldAndCanTakeTheShield()
+    {
+        Play(7);
+        Transform kid = GameObject.Find("Kid").transform;
+        Wait(0.5f);
+        Assert.Equal(new Vector3(-2, 0, 0), kid.position);
+
+        Hold(0.4f, 100, 0);
+        Vector3 followed = kid.position;
+        Wait(0.5f);
+
+        Assert.InRange(Vector3.Distance(new Vector3(-2, 0, 0), followed), 1.7f, 2.2f);
+        Assert.True(Vector3.Distance(followed, Player.position) < 2f);
+        Assert.Equal(followed, kid.position);
+
+        BuyPowerUp("ShieldButton");
+        Bullets().Single().position = kid.position;
+        Wait(0.1f);
+        Assert.False(global::Player.HAS_SHIELD);
+        Assert.False(StageManager.GAME_FREEZE);
+        DoubleTap();
+        Assert.True(Active("AbilitiesPanel"));
+    }
+
+    [Fact]
+    public void ATriangleTakesTheShieldOnceThenEndsTheGame()
+    {
+        Play(8);
+        BuyPowerUp("ShieldButton");
+
+        Hold(1f, 100, 0);
+        Assert.False(global::Player.HAS_SHIELD);
+        Assert.False(StageManager.GAME_FREEZE);
+
+        Hold(0.5f, 100, 200);
+        Wait(1.2f);
+        Assert.Equal(9, StatsManager.LIVES);
+        Assert.True(Active("GameOverPanel"));
     }
 
     [Fact]
@@ -126,7 +185,7 @@ public class LevelTests : GameTest
         Assert.True(Active("FirstTimeReward"));
         Assert.True(Find<Button>("NextButton").interactable);
 
-        Click("WinPanel Next");
+        Click("NextButton");
         Wait(0.7f);
         Assert.Equal(7, Host.Scene);
     }
@@ -191,7 +250,7 @@ public class LevelTests : GameTest
         Find<Player>("Player").GameOver(false);
         Assert.Equal(9, StatsManager.LIVES);
 
-        Click("GameOverPanel Replay");
+        Click("GameOverReplayButton");
         Wait(0.7f);
         Assert.Equal(6, Host.Scene);
         Assert.False(Active("GameOverPanel"));
@@ -208,9 +267,9 @@ public class LevelTests : GameTest
         Wait(1.2f);
 
         Assert.Equal(0, StatsManager.LIVES);
-        Click("GameOverPanel Replay");
+        Click("GameOverReplayButton");
         Assert.True(Active("OutOfLives"));
-        Click("GameOverPanel Home");
+        Click("GameOverHomeButton");
         Wait(0.7f);
         Assert.Equal(1, Host.Scene);
     }
@@ -219,10 +278,13 @@ public class LevelTests : GameTest
     public void ATutorialRestartsInsteadOfShowingGameOver()
     {
         Load(2);
-        Find<Player>("Player").GameOver(true);
+        Player player = Find<Player>("Player");
+        player.GameOver(true);
         Wait(1.7f);
 
         Assert.Equal(2, Host.Scene);
+        Assert.True(player == null);
+        Assert.False(StageManager.GAME_FREEZE);
         Assert.Equal(10, StatsManager.LIVES);
         Assert.Empty(Debug.exceptions);
     }
@@ -231,7 +293,7 @@ public class LevelTests : GameTest
     public void AShieldTakesOneHitInstead()
     {
         Play(5);
-        Click("StageManager POWERUP_Shield");
+        BuyPowerUp("ShieldButton");
         WalkIntoTheBullet();
 
         Assert.False(StageManager.GAME_FREEZE);
@@ -242,42 +304,55 @@ public class LevelTests : GameTest
     }
 
     [Fact]
-    public void PowerUpsCostFiftyCrystalsThreeALevel()
+    public void APowerUpCostsFiftyCrystalsAndLocksTheAbilitiesUntilItsCountdownEnds()
     {
-        StatsManager.CRYSTALS = 1000;
         Play(5);
+        Hold(0.5f, 100, 0);
+        float drained = 1f - Find<Slider>("EnergyBar").value;
 
-        Click("StageManager POWERUP_Energy");
-        Assert.Equal(0f, StageManager.ENERGY_MULTIPLIER);
-        Assert.True(Active("EnergyPanel"));
-        Click("StageManager POWERUP_SlowTime");
-        Assert.Equal(0.6f, StageManager.BULLET_SPEED_MULTIPLIER);
-        Click("StageManager POWERUP_Shield");
-        Assert.True(global::Player.HAS_SHIELD);
-        Click("StageManager POWERUP_Shield");
+        BuyPowerUp("EnergyButton");
+        Assert.False(Active("AbilitiesPanel"));
+        Assert.Equal(50, StatsManager.CRYSTALS);
+        Assert.Equal(2, StageManager.POWER_UPS_REMAINING);
+        Hold(0.5f, 100, 0);
+        Assert.Equal(1f - drained, Find<Slider>("EnergyBar").value, 4);
+        DoubleTap();
+        Assert.False(Active("AbilitiesPanel"));
 
-        Assert.Equal(850, StatsManager.CRYSTALS);
-        Assert.Equal(0, StageManager.POWER_UPS_REMAINING);
+        // The countdown runs on the wall clock.
+        System.Threading.Thread.Sleep(11100);
+        Host.Frame();
+        Assert.False(Active("EnergyPanel"));
+        float before = Find<Slider>("EnergyBar").value;
+        Hold(0.5f, 100, 0);
+        Assert.Equal(drained, before - Find<Slider>("EnergyBar").value, 2);
+        DoubleTap();
+        Assert.True(Active("AbilitiesPanel"));
         Launch();
-        Assert.Equal(850, StatsManager.CRYSTALS);
+        Assert.Equal(50, StatsManager.CRYSTALS);
     }
 
     [Fact]
-    public void ADoubleTapOpensTheAbilitiesAndTooFewCrystalsOpenTheStore()
+    public void TooFewCrystalsOpenTheStoreAndNoPowerUpIsLeftAfterThree()
     {
         StatsManager.CRYSTALS = 40;
         Play(5);
 
-        DoubleTap();
-        Assert.True(Active("AbilitiesPanel"));
+        BuyPowerUp("ShieldButton");
 
-        Click("StageManager POWERUP_Shield");
-
-        Assert.Contains("Exit", Find<Animator>("AbilitiesPanel").triggers);
+        Assert.False(Active("AbilitiesPanel"));
         Assert.True(Active("StorePanel"));
         Assert.Equal("BUY CRYSTALS", Find<TMPro.TextMeshProUGUI>("StoreTitle").text);
         Assert.Equal(40, StatsManager.CRYSTALS);
         Assert.False(global::Player.HAS_SHIELD);
+
+        Click("StorePanelClose");
+        StatsManager.CRYSTALS = 100;
+        StageManager.POWER_UPS_REMAINING = 0;
+        BuyPowerUp("SlowTimeButton");
+        Assert.Equal(100, StatsManager.CRYSTALS);
+        Assert.Equal(1f, StageManager.BULLET_SPEED_MULTIPLIER);
+        Assert.True(Active("AbilitiesPanel"));
     }
 
     [Fact]
@@ -288,18 +363,21 @@ public class LevelTests : GameTest
         Assert.Equal("Enter1", Find<Animator>("TutPanel").triggers[0]);
         Assert.False(Active("AbilitiesPanel"));
 
+        Load(3);
+        Click("TutNextButton");
+        Assert.False(Active("TutStep1"));
+        Assert.True(Active("TutStep2"));
+        Click("TutNextButton");
+        Assert.False(Active("TutPanel"));
+
         Load(4);
         DoubleTap();
         Assert.True(Active("AbilitiesPanel"));
-        Assert.Equal("Exit", Find<Animator>("TutPanel").triggers.Single());
-
-        Click("TutorialHandler Tutorial2Transition");
-        Assert.False(Active("TutStep1"));
-        Assert.True(Active("TutStep2"));
+        Assert.False(Active("TutPanel"));
     }
 
     [Fact]
-    public void SharingAClearedLevelAddsTenCrystals()
+    public void SharingAFirstClearAddsTenCrystalsOnceAndAReplayOffersNoShare()
     {
         SignIn();
         Play(5);
@@ -307,11 +385,19 @@ public class LevelTests : GameTest
         Wait(2f);
         int crystals = StatsManager.CRYSTALS;
 
-        Click("WinPanel ShareButtonClick");
+        Click("ShareButton");
         Wait(0.1f);
 
         Assert.Equal(crystals + 10, StatsManager.CRYSTALS);
-        Assert.Contains("Exit", Find<Animator>("FirstTimeReward").triggers);
+        Assert.False(Active("FirstTimeReward"));
+        Assert.Contains("no button", Typed("click ShareButton"));
+
+        Click("ReplayButton");
+        Wait(0.8f);
+        Hold(1.4f);
+        Wait(2f);
+        Assert.True(Active("WinPanel"));
+        Assert.False(Active("ShareButton"));
         Launch();
         Assert.Equal(crystals + 10, StatsManager.CRYSTALS);
     }

@@ -14,7 +14,7 @@ public class StartTests : GameTest
     [Fact]
     public void PlayOnAFreshInstallStartsTheFirstTutorial()
     {
-        Click("LoginManager Play_bttn");
+        Click("PlayButton");
         Wait(0.7f);
 
         Assert.Equal(2, Host.Scene);
@@ -32,7 +32,7 @@ public class StartTests : GameTest
         PlayerPrefs.SetInt("FIRST_TIME", firstTime);
         StatsManager.TOTAL_SCORE = totalScore;
 
-        Click("LoginManager Play_bttn");
+        Click("PlayButton");
         Wait(0.7f);
 
         Assert.Equal(scene, Host.Scene);
@@ -43,14 +43,27 @@ public class StartTests : GameTest
     [Fact]
     public void HandleStartSceneGoesToTheTutorialOnTheFirstRunOnly()
     {
-        Click("HandleStartScene SelectLevel");
+        Click("StartButton");
         Wait(0.7f);
         Assert.Equal(2, Host.Scene);
 
         Launch();
-        Click("HandleStartScene SelectLevel");
+        Click("StartButton");
         Wait(0.7f);
         Assert.Equal(1, Host.Scene);
+    }
+
+    [Fact]
+    public void OnlyAShownButtonThatIsNotGreyedOutCanBePressed()
+    {
+        Click("FacebookLoginButton");
+        string answer = Typed("click PlayButton");
+        Wait(0.7f);
+
+        Assert.Contains("can't be pressed", answer);
+        Assert.Equal(0, Host.Scene);
+        Assert.Contains("no button", Typed("click StatsManager AddLives 500"));
+        Assert.Equal(10, StatsManager.LIVES);
     }
 
     [Fact]

@@ -1,5 +1,5 @@
 // Stands in for the Unity engine's built-in components. They hold what is set and give it back; only the
-// particle clock and the 2D bodies and triggers (moved by Host) do work of their own.
+// particle clock, closing clips, UI events and the 2D bodies and triggers (moved by Host) do work of their own.
 using System;
 using System.Collections.Generic;
 using UnityEngine.UI;
@@ -20,12 +20,28 @@ namespace UnityEngine
 
         public float speed = 1f;
 
+        // The states and triggers whose clip ends with the object hidden, as the game's clips do.
+        public List<string> closingClips = new List<string>();
+
         public void Play(string stateName, int layer, float normalizedTime)
         {
             state = stateName;
+            Ended(stateName);
         }
 
-        public void SetTrigger(string name) { triggers.Add(name); }
+        public void SetTrigger(string name)
+        {
+            triggers.Add(name);
+            Ended(name);
+        }
+
+        // There are no clips here: a closing one ends at once.
+        void Ended(string clip)
+        {
+            if (closingClips.Contains(clip))
+                gameObject.SetActive(false);
+        }
+
         public void SetBool(string name, bool value) { bools[name] = value; }
         public void SetFloat(string name, float value) { floats[name] = value; }
 
@@ -218,6 +234,7 @@ namespace UnityEngine.UI
             readonly List<Action> listeners = new List<Action>();
 
             public void AddListener(Action call) { listeners.Add(call); }
+            public void Invoke() { listeners.ForEach(call => call()); }
         }
 
         public bool interactable = true;
@@ -229,15 +246,31 @@ namespace UnityEngine.UI
         }
     }
 
-    // Its value stays within 0..1, as the scripts rely on.
+    // Its value stays within 0..1, as the scripts rely on; a change fires onValueChanged.
     public class Slider : Behaviour
     {
+        public class SliderEvent
+        {
+            readonly List<Action<float>> listeners = new List<Action<float>>();
+
+            public void AddListener(Action<float> call) { listeners.Add(call); }
+            public void Invoke(float value) { listeners.ForEach(call => call(value)); }
+        }
+
         float current;
+
+        public SliderEvent onValueChanged = new SliderEvent();
 
         public float value
         {
             get { return current; }
-            set { current = Mathf.Clamp01(value); }
+            set
+            {
+                if (current == Mathf.Clamp01(value))
+                    return;
+                current = Mathf.Clamp01(value);
+                onValueChanged.Invoke(current);
+            }
         }
     }
 
