@@ -266,9 +266,10 @@ namespace UnityEngine.UI
             get { return current; }
             set
             {
-                if (current == Mathf.Clamp01(value))
+                float next = Mathf.Clamp01(value);
+                if (next == current)
                     return;
-                current = Mathf.Clamp01(value);
+                current = next;
                 onValueChanged.Invoke(current);
             }
         }
