@@ -89,7 +89,9 @@ public static class Scenes
         uim.CompletedColour = new Color(1f, 0.8f, 0.3f);
         uim.totalKarmaLabel = Label("TotalKarmaLabel", ui);
         uim.karmaForLevelLabel = Label("KarmaForLevelLabel", ui);
-        uim.menuAnimator = Add<Animator>("Menu", ui);
+        uim.menuAnimator = Off(Make("Menu", ui, typeof(Animator))).GetComponent<Animator>();
+        uim.menuAnimator.openingClips.Add("Activate");
+        uim.menuAnimator.closingClips.Add("Deactivate");
         OnClick("MenuButton", ui, uim.OnMenuClick);
         OnClick("WorldLeaderboardButton", uim.menuAnimator.transform, uim.OnLeaderboardWorldClick);
         OnClick("FriendsLeaderboardButton", uim.menuAnimator.transform, uim.OnLeaderboardFriendClick);
@@ -116,22 +118,23 @@ public static class Scenes
         GameObject world = Off(Make("LeaderboardWorldPanel", ui, typeof(WorldLeaderboardManager), typeof(Animator)));
         WorldLeaderboardManager worldBoard = world.GetComponent<WorldLeaderboardManager>();
         worldBoard.content = Make("WorldContent", world.transform);
-        worldBoard.leaderboardHolder = Host.Asset(Make("WorldRow", null));
-        Transform row = worldBoard.leaderboardHolder.transform;
+        Transform row = Make("WorldRow", null).transform;
         Label("Score", row);
         Transform levels = Label("Levels", Add<TextMeshProUGUI>("Name", row).transform).transform;
         Make("LevelsIcon", levels, typeof(Image));
         Label("Rank", row);
+        worldBoard.leaderboardHolder = Host.Asset(row.gameObject);
         Close(world);
         uim.leaderboardWorldPanel = world;
 
         GameObject friends = Off(Make("LeaderboardFriendPanel", ui, typeof(FriendsLeaderboardManager), typeof(Animator)));
         FriendsLeaderboardManager friendsBoard = friends.GetComponent<FriendsLeaderboardManager>();
         friendsBoard.content = Make("FriendContent", friends.transform);
-        friendsBoard.leaderboardHolder = Host.Asset(Make("FriendRow", null));
-        Label("Score", friendsBoard.leaderboardHolder.transform);
-        Label("Name", friendsBoard.leaderboardHolder.transform);
-        Label("Place", friendsBoard.leaderboardHolder.transform);
+        Transform friendRow = Make("FriendRow", null).transform;
+        Label("Score", friendRow);
+        Label("Name", friendRow);
+        Label("Place", friendRow);
+        friendsBoard.leaderboardHolder = Host.Asset(friendRow.gameObject);
         OnClick("InviteButton", friends.transform, friendsBoard.AppRequest);
         Close(friends);
         uim.leaderboardFriendPanel = friends;
@@ -410,17 +413,14 @@ public static class Scenes
         return go;
     }
 
-    // A particle effect prefab; a time-bent one freezes with the player and removes itself.
+    // A particle effect prefab; a time-bent one freezes with the player and is removed once it has played.
     static GameObject Particles(string name, bool timeBent)
     {
         GameObject go = Make(name, null, typeof(ParticleSystem));
         ParticleSystem.MainModule main = go.GetComponent<ParticleSystem>().main;
         main.duration = 1f;
         if (timeBent)
-        {
             go.AddComponent<ParticleSystemUpdate>();
-            go.AddComponent<SelfDestructAfterSec>().seconds = 2f;
-        }
         return Host.Asset(go);
     }
 

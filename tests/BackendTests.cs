@@ -51,6 +51,7 @@ public class BackendTests : GameTest
         Assert.Equal(new List<int> { 80 }, record.LEVEL_HIGHSCORES);
         Assert.Equal(600, record.CRYSTALS);
         Load(1);
+        Click("MenuButton");
         Click("WorldLeaderboardButton");
         Wait(0.1f);
         Assert.Equal("80", GameObject.Find("WorldContent").transform.GetChild(0).GetChild(0).GetComponent<Text>().text);
@@ -168,6 +169,8 @@ public class BackendTests : GameTest
     public void TheWorldLeaderboardAsksASignedOutPlayerToSignInThenListsThePlayerInRed()
     {
         Load(1);
+        Assert.Null(GameObject.Find("Rank"));
+        Click("MenuButton");
         Click("WorldLeaderboardButton");
         Assert.True(Active("FacebookRewardPanel_X"));
         Assert.False(Active("LeaderboardWorldPanel"));
@@ -177,6 +180,7 @@ public class BackendTests : GameTest
         Click("CollectButton");
         Assert.Contains("FadeIn", Find<Animator>("FadeOutPanel").triggers);
         Wait(0.7f);
+        Click("MenuButton");
         Click("WorldLeaderboardButton");
         Wait(0.1f);
 
@@ -196,6 +200,7 @@ public class BackendTests : GameTest
         Find<DataManager>("DataManager").Save();
         Load(1);
 
+        Click("MenuButton");
         Click("FriendsLeaderboardButton");
         Wait(0.1f);
 

@@ -84,12 +84,15 @@ public class HomeTests : GameTest
         Assert.StartsWith("9:5", Find<Text>("LivesTimeLabel").text);
         Assert.Equal(3, GameObject.Find("Stars_Default").transform.Cast<Transform>().Count(star => star.gameObject.activeSelf));
 
+        Assert.DoesNotContain("SoundButton", Typed("show"));
         Click("MenuButton");
+        Assert.Contains("button SoundButton", Typed("show"));
         Click("MenuButton");
-        Assert.Equal(new List<string> { "Activate", "Deactivate" }, Find<Animator>("Menu").triggers);
+        Assert.False(Active("Menu"));
 
         Click("Moon");
         Assert.Equal("LEVEL 4", Find<Text>("LevelSelectedLabel").text);
+        Click("MenuButton");
         Click("SoundButton");
         Assert.True(Active("SoundPanel"));
         Click("Crystal");
@@ -194,6 +197,7 @@ public class HomeTests : GameTest
     {
         Load(1);
         Wait(0.5f);
+        Click("MenuButton");
         Click("SoundButton");
         Assert.Equal(1f, Find<Slider>("BGMSlider").value);
 

@@ -58,16 +58,18 @@ public class LevelTests : GameTest
         float time = Find<TimeLabel>("TimeLabel").GetTime();
         ParticleSystem particles = GameObject.Find("KidParticle(Clone)").GetComponent<ParticleSystem>();
         float particleTime = particles.time;
-        Wait(0.5f);
+        Wait(3f);
 
         Assert.InRange(x, 1.5f, 2.5f);
         Assert.InRange(energy, 0.9f, 0.99f);
         Assert.InRange(time, 0.3f, 0.5f);
         Assert.Equal(x, Player.position.x);
         Assert.Equal(energy, Find<Slider>("EnergyBar").value);
-        Assert.Equal(time + 0.5f, Find<TimeLabel>("TimeLabel").GetTime(), 1);
-        Assert.True(particles.isPaused);
+        Assert.Equal(time + 3f, Find<TimeLabel>("TimeLabel").GetTime(), 1);
+        Assert.True(particles != null && particles.isPaused);
         Assert.Equal(particleTime, particles.time);
+        Hold(1f, 0, 100);
+        Assert.True(particles == null);
         Assert.False(Player.GetComponent<Player>().GODMODE);
         Host.Key(KeyCode.G);
         Host.Frame();

@@ -1,5 +1,5 @@
 // Stands in for the Unity engine's built-in components. They hold what is set and give it back; only the
-// particle clock, closing clips, UI events and the 2D bodies and triggers (moved by Host) do work of their own.
+// particle clock, closing and opening clips, UI events and the 2D bodies and triggers (moved by Host) do work of their own.
 using System;
 using System.Collections.Generic;
 using UnityEngine.UI;
@@ -23,6 +23,9 @@ namespace UnityEngine
         // The states and triggers whose clip ends with the object hidden, as the game's clips do.
         public List<string> closingClips = new List<string>();
 
+        // The states and triggers whose clip ends with the object shown.
+        public List<string> openingClips = new List<string>();
+
         public void Play(string stateName, int layer, float normalizedTime)
         {
             state = stateName;
@@ -35,11 +38,13 @@ namespace UnityEngine
             Ended(name);
         }
 
-        // There are no clips here: a closing one ends at once.
+        // There are no clips here: a closing or opening one ends at once.
         void Ended(string clip)
         {
             if (closingClips.Contains(clip))
                 gameObject.SetActive(false);
+            else if (openingClips.Contains(clip))
+                gameObject.SetActive(true);
         }
 
         public void SetBool(string name, bool value) { bools[name] = value; }
