@@ -66,10 +66,16 @@ public class DataManager : MonoBehaviour
             BinaryFormatter binaryForm = new BinaryFormatter();
             FileStream fileStream = File.Open(Application.persistentDataPath + "/playerInfo.dat", FileMode.Open);
 
-            // Throws if the file is corrupt or was written with a different PlayerData layout.
-            PlayerData _data = (PlayerData)binaryForm.Deserialize(fileStream);
-
-            fileStream.Close();
+            PlayerData _data;
+            try
+            {
+                // Throws if the file is corrupt or was written with a different PlayerData layout.
+                _data = (PlayerData)binaryForm.Deserialize(fileStream);
+            }
+            finally
+            {
+                fileStream.Close();
+            }
 
             StatsManager.TOTAL_SCORE = _data.TOTAL_SCORE;
             StatsManager.LEVELS_COMPLETED = _data.LEVELS_COMPLETED;

@@ -49,6 +49,7 @@ public class DatabaseManager : MonoBehaviour
         playerData.LEVEL_HIGHSCORES = StatsManager.LEVEL_HIGHSCORES;
         playerData.STARTER_PROMO = StatsManager.STARTER_PROMO;
         playerData.JUST_SYNCED = justSynced;
+        justSynced = false;
 
         // JsonUtility writes only public serializable fields, so PlayerData's public fields form
         // the server record.
@@ -136,7 +137,11 @@ public class DatabaseManager : MonoBehaviour
                     if(playerDataObj.LEVEL_HIGHSCORES.Count != StatsManager.LEVEL_HIGHSCORES.Count)
                         isDataDirty = true;
 
-                    StatsManager.LEVEL_HIGHSCORES = playerDataObj.LEVEL_HIGHSCORES; // DIRECT OVERRIDE
+                    for (int i = 0; i < StatsManager.LEVEL_HIGHSCORES.Count; i++)
+                        if (StatsManager.LEVEL_HIGHSCORES[i] > playerDataObj.LEVEL_HIGHSCORES[i])
+                            playerDataObj.LEVEL_HIGHSCORES[i] = StatsManager.LEVEL_HIGHSCORES[i]; // HIGHER SCORE PER LEVEL
+
+                    StatsManager.LEVEL_HIGHSCORES = playerDataObj.LEVEL_HIGHSCORES;
                 }
 
                 // Crystals

@@ -23,14 +23,13 @@ public class EnergyBoosterPanel : MonoBehaviour
         System.TimeSpan time = System.DateTime.UtcNow - startTime;
 
         string strPretime = string.Empty;
-        // Uses only the seconds part of the time span, which shows 10 down to 0 and then −1 before
-        // closing.
-        strPretime += (10 - time.Seconds);
+        // Whole seconds since the boost began, which shows 10 down to 0 and then −1 before closing.
+        strPretime += (10 - (int)time.TotalSeconds);
 
 
         timeLabel.text = strPretime;
 
-        if (time.Seconds >= 11)
+        if (time.TotalSeconds >= 11)
         {
             StageManager.ENERGY_MULTIPLIER = 1.5f;
             StageManager.POWER_UP_ACTIVE = false;

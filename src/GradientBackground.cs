@@ -56,9 +56,8 @@ public class GradientBackground : MonoBehaviour
 		mesh.vertices = new Vector3[]{new Vector3(-100, 0.577f, 1), new Vector3(100, 0.577f, 1),
 			new Vector3(-100, -0.577f, 1), new Vector3(100, -0.577f, 1)}; //dont need to know the specifics but thats how you get an infinite plane
 
-		// Only the bottom-right vertex takes bottomColor, so the gradient runs diagonally toward
-		// that corner.
-		mesh.colors = new Color[]{topColor, topColor, topColor, bottomColor};
+		// The two bottom vertices take bottomColor, so the gradient runs from top to bottom.
+		mesh.colors = new Color[]{topColor, topColor, bottomColor, bottomColor};
 		mesh.triangles = new int[]{0, 1, 2, 1, 3, 2};// build the triangles
 
 		//grab the gradient shader
@@ -83,13 +82,13 @@ public class GradientBackground : MonoBehaviour
 		{
 			time += Time.deltaTime;
 			bottomColor = Color.Lerp(bottomColor, newColor, time); //lerp from old bg color to new bg color
-			mesh.colors = new Color[]{topColor, topColor, topColor, bottomColor}; //assign top and bottom colors of background to the lerped color
+			mesh.colors = new Color[]{topColor, topColor, bottomColor, bottomColor}; //assign top and bottom colors of background to the lerped color
 			((MeshFilter)gradientPlane.GetComponent(typeof(MeshFilter))).mesh = mesh; // change the mesh itself
 			// Waits per physics step, while time advances by frame deltaTime.
 			yield return new WaitForFixedUpdate();
 		}
 		// make sure all the colors get set at the end
-		mesh.colors = new Color[]{topColor, topColor, topColor, bottomColor};
+		mesh.colors = new Color[]{topColor, topColor, bottomColor, bottomColor};
 		((MeshFilter)gradientPlane.GetComponent(typeof(MeshFilter))).mesh = mesh;
 	}
 

@@ -77,20 +77,19 @@ public class LevelScroller : MonoBehaviour {
 
 			float minDistance = Mathf.Min (distance);
 
-			// On ties, the last equidistant element wins. The snap call runs on every loop pass,
-			// so the panel lerps once per element each frame.
+			// On ties, the last equidistant element wins. The panel then lerps once each frame.
 			for (int i = 0; i < levels.Length; i++) {
 				if (minDistance == distance [i]) {
 					minElementsNum_INDEX = i;
 					RESULT = levels [minElementsNum_INDEX].GetComponent<Levels>().levelIndex;
 					ChangeLevels (RESULT);
 				}
-				if (!dragging) {
-					// The snap target is the negative of the element's offset, which brings that
-					// element to the panel's origin.
-					if (minElementsNum_INDEX <= levels.Length -1)
-						ScrollingElements (-levels [minElementsNum_INDEX].GetComponent<RectTransform> ().anchoredPosition.x);
-				}
+			}
+			if (!dragging) {
+				// The snap target is the negative of the element's offset, which brings that
+				// element to the panel's origin.
+				if (minElementsNum_INDEX <= levels.Length -1)
+					ScrollingElements (-levels [minElementsNum_INDEX].GetComponent<RectTransform> ().anchoredPosition.x);
 			}
 		}
 	}
@@ -165,14 +164,14 @@ public class LevelScroller : MonoBehaviour {
             posX = scrollingPanel.transform.GetChild(element - 1).localPosition.x;
             uiManager.HandleMoonComplete(element);
             uiManager.HandleChapters(element);
-            ChangeLevels(element - 1);
+            ChangeLevels(element);
         }
         else
         {
             posX = scrollingPanel.transform.GetChild(element).localPosition.x;
             uiManager.HandleMoonComplete(element + 1);
             uiManager.HandleChapters(element + 1);
-            ChangeLevels(element);
+            ChangeLevels(element + 1);
         }
 
 		Vector2 newPos = new Vector2 (-posX, scrollingPanel.anchoredPosition.y);

@@ -30,8 +30,8 @@ public class ParticleSystemUpdate : MonoBehaviour {
             particleSystem.Play();
         }
 
-        // The whole GameObject is removed once playback time equals the main module's duration.
-        if (particleSystem.time == particleSystem_Main.duration)
+        // The whole GameObject is removed once playback time reaches the main module's duration.
+        if (particleSystem.time >= particleSystem_Main.duration)
             Destroy(this.gameObject.gameObject);
     }
 }

@@ -16,11 +16,11 @@ public class SlowTimePanel : MonoBehaviour
     void Update()
     {
         TimeSpan ts = DateTime.UtcNow - startTime;
-        string labelVal = string.Empty + (10 - ts.Seconds);
+        string labelVal = string.Empty + (10 - (int)ts.TotalSeconds);
 
         timeLabel.text = labelVal;
 
-        if (ts.Seconds >= 11)
+        if (ts.TotalSeconds >= 11)
         {
             StageManager.BULLET_SPEED_MULTIPLIER = 1;
             StageManager.POWER_UP_ACTIVE = false;

@@ -22,7 +22,7 @@ public class StarsBlinker : MonoBehaviour
         randomNumbers = new List<int>();
         while (randomNumbers.Count < StatsManager.LEVELS_COMPLETED)
         {
-            int randomNumber = Random.Range(0, starHolder.childCount - 1);
+            int randomNumber = Random.Range(0, starHolder.childCount);
             if (!randomNumbers.Contains(randomNumber))
             {
                 randomNumbers.Add(randomNumber);

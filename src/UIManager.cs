@@ -288,7 +288,7 @@ public class UIManager : MonoBehaviour {
 
         if (show)
         {
-            FacebookRewardPanel.GetComponent<Animator>().Play("PopIn_PopUpPanel", -1, 0);
+            FacebookRewardPanel_X.GetComponent<Animator>().Play("PopIn_PopUpPanel", -1, 0);
         }
     }
 

@@ -93,6 +93,12 @@ public class BackendTests : GameTest
         Assert.Equal(2, StatsManager.LEVELS_COMPLETED);
         Assert.Equal(new List<int> { 90, 90 }, StatsManager.LEVEL_HIGHSCORES);
         Assert.Equal(7, StatsManager.CRYSTALS);
+
+        // The same number of levels: each level keeps its higher score.
+        StoreOnBackend(50, 2, new List<int> { 50, 95 }, 2000);
+        Find<DatabaseManager>("DatabaseManager").LoadData();
+        Wait(0.1f);
+        Assert.Equal(new List<int> { 90, 95 }, StatsManager.LEVEL_HIGHSCORES);
     }
 
     [Fact]

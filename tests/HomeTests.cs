@@ -98,6 +98,17 @@ public class HomeTests : GameTest
         Assert.Equal("CRYSTALS", Find<TextMeshProUGUI>("StoreTitle").text);
         Click("StorePanelClose");
         Assert.False(Active("StorePanel"));
+
+        // With every level done, any star may blink, the last one too.
+        Completed(LevelManager.NUMBEROFLEVELS);
+        bool lastStarLit = false;
+        for (int run = 0; run < 3; run++)
+        {
+            Load(1);
+            Transform stars = GameObject.Find("Stars_Default").transform;
+            lastStarLit |= stars.GetChild(stars.childCount - 1).gameObject.activeSelf;
+        }
+        Assert.True(lastStarLit);
     }
 
     [Fact]
@@ -247,6 +258,8 @@ public class HomeTests : GameTest
         Assert.Equal(Find<Camera>("Main Camera").depth - 1, gradientCamera.depth);
         Assert.Equal(CameraClearFlags.Depth, Find<Camera>("Main Camera").clearFlags);
         Assert.Equal("chapter I", Find<Text>("ChapterHeading").text);
-        Assert.Equal(new Color(0.4627451f, 0.3529412f, 0.627451f), Find<MeshFilter>("Gradient Plane").mesh.colors[3]);
+        Color[] colors = Find<MeshFilter>("Gradient Plane").mesh.colors;
+        Assert.Equal(new Color(0.4627451f, 0.3529412f, 0.627451f), colors[3]);
+        Assert.Equal(colors[3], colors[2]);
     }
 }
