@@ -104,9 +104,7 @@ public class DatabaseManager : MonoBehaviour
 
                 string playerDataString = player_Data.GetString("playerDATA");
 
-                PlayerData playerDataObj = new PlayerData();
-
-                playerDataObj = JsonUtility.FromJson<PlayerData>(playerDataString);
+                PlayerData playerDataObj = JsonUtility.FromJson<PlayerData>(playerDataString);
 
                 // Sync data
 

@@ -28,7 +28,7 @@ public class InactiveKid : MonoBehaviour {
 			if (Player.KID_COUNT >= StageManager.NUMBER_OF_KIDS_TO_SAVE) {
 				portal.GetComponent<Animator> ().SetTrigger ("0");
 			}
-			GameObject inactiveKid = (GameObject)Instantiate (particle, transform.position, Quaternion.identity);
+			GameObject inactiveKid = Instantiate (particle, transform.position, Quaternion.identity);
 			inactiveKid.transform.localScale = Vector3.one;
 			inactiveKid.transform.localPosition = transform.position;
 			Destroy (gameObject);

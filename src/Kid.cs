@@ -71,11 +71,11 @@ public class Kid : MonoBehaviour {
 					StageManager.POWER_UP_ACTIVE = false;
 					GameObject.Find("ShieldPanel").SetActive(false);
 					Player.HAS_SHIELD = false;
-					GameObject shieldDeactivate = (GameObject)Instantiate(this.shieldDeactivate, transform.position, Quaternion.identity);
+					GameObject shieldDeactivate = Instantiate(this.shieldDeactivate, transform.position, Quaternion.identity);
 					shieldDeactivate.transform.position = transform.position;
 					shieldDeactivate.transform.localScale = transform.localScale;
 
-					GameObject shieldDeactivateParticle = (GameObject)Instantiate(this.shieldDeactivate_Particle, transform.position, Quaternion.identity);
+					GameObject shieldDeactivateParticle = Instantiate(this.shieldDeactivate_Particle, transform.position, Quaternion.identity);
 					shieldDeactivateParticle.transform.position = transform.position;
 					shieldDeactivateParticle.transform.localScale = transform.localScale;
 				}
@@ -95,7 +95,7 @@ public class Kid : MonoBehaviour {
 		GetComponent<SpriteRenderer> ().sprite = deathSprite;
 		GetComponent<CircleCollider2D> ().enabled = false;
 		animator.SetTrigger ("Die");
-		GameObject deathParticle = (GameObject)Instantiate (PS_DeathParticle, gameObject.transform.position, Quaternion.identity);
+		GameObject deathParticle = Instantiate (PS_DeathParticle, gameObject.transform.position, Quaternion.identity);
 		deathParticle.transform.parent = gameObject.transform;
 		deathParticle.transform.localPosition = Vector3.zero;
 		deathParticle.transform.localScale = Vector3.one;

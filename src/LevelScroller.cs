@@ -110,7 +110,7 @@ public class LevelScroller : MonoBehaviour {
             for (int i = 0; i < StatsManager.LEVELS_COMPLETED + 1; i++)
             {
                 // Elements are 150 units apart, and levelIndex is 1-based.
-                GameObject newElement = Instantiate(levelsPrefab, new Vector3(i * 150, 0, 0), Quaternion.Euler(new Vector3(0, 0, 0))) as GameObject;
+                GameObject newElement = Instantiate(levelsPrefab, new Vector3(i * 150, 0, 0), Quaternion.Euler(new Vector3(0, 0, 0)));
                 newElement.transform.SetParent(scrollingPanel, false);
                 newElement.transform.localScale = new Vector3(1, 1, 1);
                 newElement.GetComponent<Levels>().levelIndex = i + 1;
@@ -121,7 +121,7 @@ public class LevelScroller : MonoBehaviour {
         {
             for (int i = 0; i < LevelManager.NUMBEROFLEVELS; i++)
             {
-                GameObject newElement = Instantiate(levelsPrefab, new Vector3(i * 150, 0, 0), Quaternion.Euler(new Vector3(0, 0, 0))) as GameObject;
+                GameObject newElement = Instantiate(levelsPrefab, new Vector3(i * 150, 0, 0), Quaternion.Euler(new Vector3(0, 0, 0)));
                 newElement.transform.SetParent(scrollingPanel, false);
                 newElement.transform.localScale = new Vector3(1, 1, 1);
                 newElement.GetComponent<Levels>().levelIndex = i + 1;

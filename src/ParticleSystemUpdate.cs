@@ -32,6 +32,6 @@ public class ParticleSystemUpdate : MonoBehaviour {
 
         // The whole GameObject is removed once playback time reaches the main module's duration.
         if (particleSystem.time >= particleSystem_Main.duration)
-            Destroy(this.gameObject.gameObject);
+            Destroy(this.gameObject);
     }
 }

@@ -52,10 +52,9 @@ public class Portal : MonoBehaviour {
 
 
             // == Score from level and elapsed time
-            int score = 0;
             // Score = floor((level / 2 + 100) × 0.981^time), using integer division. For example,
             // level 10 with GetTime() of 30 gives floor(105 × 0.562) = 59.
-            score = Mathf.FloorToInt(((levelManager.CurrentLevel() / 2) + 100) * Mathf.Pow(0.981f, timeLabel.GetTime()));
+            int score = Mathf.FloorToInt(((levelManager.CurrentLevel() / 2) + 100) * Mathf.Pow(0.981f, timeLabel.GetTime()));
 
             if(score < 0)
             {

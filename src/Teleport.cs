@@ -12,7 +12,7 @@ public class Teleport : MonoBehaviour
     void Awake()
     {
         isInside=false;
-        player = GameObject.Find("Player").gameObject;
+        player = GameObject.Find("Player");
         player_T = player.GetComponent<Transform>();
     }
 

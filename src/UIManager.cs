@@ -116,7 +116,7 @@ public class UIManager : MonoBehaviour {
             int _minutes = Mathf.FloorToInt(StatsManager.REMAINING_TIME.Minutes);
             // Only the minutes and seconds parts are used, so a remaining time of an hour or more
             // loses its hours.
-            int _seconds = Mathf.FloorToInt((float)StatsManager.REMAINING_TIME.Seconds);    
+            int _seconds = Mathf.FloorToInt(StatsManager.REMAINING_TIME.Seconds);    
             result = string.Format("{0:0}:{1:00}", _minutes,_seconds);
         }
         else
